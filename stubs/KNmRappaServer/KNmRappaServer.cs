@@ -21,7 +21,7 @@ namespace KNmRappaServer
         {
             string direccion = "net.tcp://localhost:" + args[0] + "/IKNmRappaWCF";
             ServiceHost host = new ServiceHost(typeof(KNmRappaServer));
-            host.AddServiceEndpoint(typeof(IKNmRappaWCF), new NetTcpBinding(SecurityMode.None), direccion);
+            host.AddServiceEndpoint(typeof(IKNmRappaWCF), new NetTcpBinding(SecurityMode.Transport), direccion);
             host.Open();
             Console.WriteLine("Escuchando en " + direccion);
             Thread.Sleep(Timeout.Infinite);

@@ -11,7 +11,7 @@ namespace KactusDiscovery
 
         public ServiceWrapper(string valueA, string valueB)
         {
-            ChannelFactory<T> fabrica = new ChannelFactory<T>(new NetTcpBinding(SecurityMode.None),
+            ChannelFactory<T> fabrica = new ChannelFactory<T>(new NetTcpBinding(SecurityMode.Transport),
                 new EndpointAddress("net.tcp://" + valueA + ":" + valueB + "/" + typeof(T).Name));
             Channel = fabrica.CreateChannel();
         }
