@@ -7,7 +7,7 @@ namespace KNmRappaBD
     [Guid("EE2D6176-8DB3-49DC-B1F3-1DD4A92F2D32")]
     public interface IKNmRappa
     {
-        void Set_Appserver(string valueA, string valueB);
+        void Set_Appserver(string servidor, string puerto);
 
         int ProgramLogin(object p_data_in, out object p_data_out, out string p_txtError);
 

@@ -14,8 +14,8 @@ namespace KNmRappaBD
         private object g_data_in;
         private object g_data_out;
         private string g_Txterror;
-        private string g_valueA;
-        private string g_valueB;
+        private string g_servidor;
+        private string g_puerto;
 
         private string Message = "El tiempo de inactividad ha sido superado, por favor ingrese nuevamente";
 
@@ -474,18 +474,18 @@ namespace KNmRappaBD
         /// </summary>
         private void InicializaServer()
         {
-            Set_Appserver(g_valueA, g_valueB);
+            Set_Appserver(g_servidor, g_puerto);
             if (ProgramLogin(g_data_in, out g_data_out, out g_Txterror) == 1)
             {
                 throw new COMException(g_Txterror);
             }
         }
 
-        public void Set_Appserver(string valueA, string valueB)
+        public void Set_Appserver(string servidor, string puerto)
         {
-            g_valueA = valueA;
-            g_valueB = valueB;
-            com = new KactusDiscovery.ServiceWrapper<ServiceReference.IKNmRappaWCF>(valueA, valueB).Channel;
+            g_servidor = servidor;
+            g_puerto = puerto;
+            com = new KactusDiscovery.ServiceWrapper<ServiceReference.IKNmRappaWCF>(servidor, puerto).Channel;
         }
 
         public void Dispose()
