@@ -68,7 +68,7 @@ namespace KNmRappaBD
             }
 
             object[] parametros;
-            if (Params is object[] && !(Params is DBNull))
+            if (Params is object[])
             {
                 parametros = (object[])Params;
             }
@@ -246,9 +246,8 @@ namespace KNmRappaBD
             try
             {
                 g_data_in = p_data_in;
-                object[] datosEntrada = (object[])p_data_in;
                 object[] datosSalida;
-                int resultado = com.ProgramLogin(datosEntrada, out datosSalida, out p_txtError);
+                int resultado = com.ProgramLogin((object[])p_data_in, out datosSalida, out p_txtError);
                 p_data_out = datosSalida;
                 return resultado;
             }
@@ -364,9 +363,8 @@ namespace KNmRappaBD
         {
             try
             {
-                object[] programa = (object[])pArrPrograma;
                 object[] datosSalida;
-                com.BuscarPathProgramaArreglo(programa, pStParams, pStTipUsua, pStCodUsua, out datosSalida);
+                com.BuscarPathProgramaArreglo((object[])pArrPrograma, pStParams, pStTipUsua, pStCodUsua, out datosSalida);
                 pDataOUT = datosSalida;
             }
             catch (FaultException ex)
@@ -391,9 +389,7 @@ namespace KNmRappaBD
         {
             try
             {
-                object[] datosEntrada = (object[])pDataIN;
-                int resultado = com.GenerarRMT(datosEntrada);
-                return resultado;
+                return com.GenerarRMT((object[])pDataIN);
             }
             catch (FaultException ex)
             {
@@ -417,8 +413,7 @@ namespace KNmRappaBD
         {
             try
             {
-                object[] datosEntrada = (object[])pDataIN;
-                com.AsignaEmpresa(datosEntrada);
+                com.AsignaEmpresa((object[])pDataIN);
             }
             catch (FaultException ex)
             {
